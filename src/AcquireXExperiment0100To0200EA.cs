@@ -65,14 +65,14 @@ namespace BrimerelFisher.Xcalibur.AcquireX.Parts.Helpers
                         injection0100 => new
                         {
                             injection0100,
-                            aSampleType = ConvertInjectionSampleTypeToAcquireXSampleType(injection0100.SampleType, injection0100.Matrix, injection0100.BlankFromIdBlock)
+                            aSampleType = ConvertInjectionSampleTypeToAcquireXSampleType(injection0100?.SampleType ?? 0, injection0100?.Matrix ?? false, injection0100?.BlankFromIdBlock ?? false)
                         })
                     .Select(
                         t => new
                         {
                             t.injection0100,
                             t.aSampleType,
-                            details = ConvertDetails0100To0200(t.injection0100.Details)
+                            details = ConvertDetails0100To0200(t.injection0100?.Details)
                         })
                     .Select(
                         t => ConvertInjection0100To0200(
@@ -91,12 +91,12 @@ namespace BrimerelFisher.Xcalibur.AcquireX.Parts.Helpers
                     // always becomes DoeBlank, ignoring Matrix and BlankFromIdBlock, and every
                     // other value becomes BioPharmSample.
                     var sampleType = AcquireXSampleType.BioPharmSample;
-                    if (injection0100.SampleType == 1)
+                    if (injection0100?.SampleType == 1)
                     {
                         sampleType = AcquireXSampleType.DoeBlank;
                     }
 
-                    var details = ConvertDetails0100To0200(injection0100.Details);
+                    var details = ConvertDetails0100To0200(injection0100?.Details);
                     sequenceGridArray.Add(
                         ConvertInjection0100To0200(
                             injection0100,

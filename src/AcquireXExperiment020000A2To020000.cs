@@ -119,8 +119,6 @@ internal static class AcquireXExperiment020000A2To020000
             
             foreach (var injectionParameters in injections020000A1)
             {
-                // The twelfth argument is always set to string.Empty instead of being copied from
-                // the source injection.
                 var injection =
                     new Injection(
                         injectionParameters.SequenceItemType,
@@ -134,7 +132,7 @@ internal static class AcquireXExperiment020000A2To020000
                         injectionParameters.BlankFromIdBlock,
                         injectionParameters.GroupId,
                         injectionParameters.AcquireXSampleType,
-                        string.Empty,
+                        injectionParameters.AdditionalText,
                         injectionParameters.Details);
 
                 injections020000.Add(injection);

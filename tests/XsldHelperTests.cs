@@ -147,6 +147,29 @@ public class XsldHelperTests : IDisposable
         Assert.Equal(gridType, Assert.Single(experiment.SequenceGridArray).AcquireXSampleType);
     }
 
+    [Fact]
+    public void A_null_1_00_injection_or_sequence_grid_entry_becomes_a_placeholder()
+    {
+        var content = JsonConvert.SerializeObject(new
+        {
+            ExperimentName = "Experiment", ExperimentType = "TopN", Version = "1.00",
+            InjectionArray = new object[] { null }, SequenceGridArray = new object[] { null }
+        });
+
+        var experiment = _helper.DeserializeToLatestSchema(content);
+
+        Assert.Equal("Null Injection", Assert.Single(experiment.Injections).Name);
+        Assert.Equal("Null Injection", Assert.Single(experiment.SequenceGridArray).Name);
+    }
+
+    [Fact]
+    public void A_2_0_0_A2_injection_keeps_its_text_in_2_0_0()
+    {
+        var content = Experiment("2.0.0.A2").Replace("\"Name\":\"Sample\"", "\"Name\":\"Sample\",\"AdditionalText\":\"Note\"");
+
+        Assert.Equal("Note", Assert.Single(_helper.DeserializeToLatestSchema(content).Injections).AdditionalText);
+    }
+
     [Theory]
     [InlineData("2.00", "TopN", "", 5)]
     [InlineData("2.00", "LabelCount", "", 5)]
