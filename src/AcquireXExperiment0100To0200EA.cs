@@ -111,10 +111,10 @@ namespace BrimerelFisher.Xcalibur.AcquireX.Parts.Helpers
             // settings.
             var groups = new Dictionary<string, AcquireXGroupParameters0200EA>();
             var processingParameters0200EA = new AcquireXProcessingParameters0200EA(
-                experiment0100.Parameter1,
-                experiment0100.Parameter2,
-                experiment0100.Parameter3,
-                experiment0100.Parameter4,
+                experiment0100.ExclusionIntensityFactor,
+                experiment0100.SelectedPreferredIons,
+                experiment0100.ExclusionWindowSeconds,
+                experiment0100.AutomaticallyAddIsotopes,
                 experiment0100.ExclusionPeakWindowExtension,
                 experiment0100.InclusionPeakWindowExtension,
                 experiment0100.InclusionIntensityFactor);

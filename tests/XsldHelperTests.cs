@@ -223,7 +223,7 @@ public class XsldHelperTests : IDisposable
         {
             ExperimentName = name, ExperimentType = type, Version = version,
             InjectionArray = new[] { entry }, SequenceGridArray = new[] { entry },
-            Parameter1 = 7, Parameter2 = "[M+H]+1;", Parameter3 = 15.5, Parameter4 = true,
+            ExclusionIntensityFactor = 7, SelectedPreferredIons = "[M+H]+1;", ExclusionWindowSeconds = 15.5, AutomaticallyAddIsotopes = true,
             ExclusionPeakWindowExtension = 2, InclusionPeakWindowExtension = 1, InclusionIntensityFactor = 40,
             BlankMethod = "Blank.meth", MS2Method = "MS2.meth"
         });

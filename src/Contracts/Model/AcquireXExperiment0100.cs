@@ -24,13 +24,13 @@ public class AcquireXExperiment0100
 
     public List<InjectionArray0100> SequenceGridArray { get; set; }
 
-    public int Parameter1 { get; set; }
+    public int ExclusionIntensityFactor { get; set; }
 
-    public string Parameter2 { get; set; }
+    public string SelectedPreferredIons { get; set; }
 
-    public double Parameter3 { get; set; }
+    public double ExclusionWindowSeconds { get; set; }
 
-    public bool Parameter4 { get; set; }
+    public bool AutomaticallyAddIsotopes { get; set; }
 
     public int ExclusionPeakWindowExtension { get; set; }
 
