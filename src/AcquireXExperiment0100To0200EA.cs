@@ -22,7 +22,7 @@ namespace BrimerelFisher.Xcalibur.AcquireX.Parts.Helpers
         {
             // Both "2.00" and the older tag "V0200" are accepted as already-current content, so
             // files written with either tag load without conversion.
-            var acquireXExperiment0200EAAndBuildLibraryValue =
+            var (acquireXExperiment0200EA, isExperimentUpgraded) =
                 AcquireXExperimentUpgradeHelper.DeserializeOrUpgrade<AcquireXExperiment0100, AcquireXExperiment0200EA>(
                     isUpgrade,
                     versionInFile,
@@ -31,9 +31,7 @@ namespace BrimerelFisher.Xcalibur.AcquireX.Parts.Helpers
                     version => version == v0200 || version == v0200Old,
                     UpgradeFrom0100To0200EA,
                     logger);
-            var acquireXExperiment0200EA = acquireXExperiment0200EAAndBuildLibraryValue.Item1;
-            var buildLibraryValue = acquireXExperiment0200EAAndBuildLibraryValue.Item2;
-            return new ValueTuple<AcquireXExperiment0200EA, bool>(acquireXExperiment0200EA, buildLibraryValue);
+            return (acquireXExperiment0200EA, isExperimentUpgraded);
         }
 
         public static string GetVersionString()
@@ -65,20 +63,20 @@ namespace BrimerelFisher.Xcalibur.AcquireX.Parts.Helpers
                         injection0100 => new
                         {
                             injection0100,
-                            aSampleType = ConvertInjectionSampleTypeToAcquireXSampleType(injection0100?.SampleType ?? 0, injection0100?.Matrix ?? false, injection0100?.BlankFromIdBlock ?? false)
+                            acquireXSampleType = ConvertInjectionSampleTypeToAcquireXSampleType(injection0100?.SampleType ?? 0, injection0100?.Matrix ?? false, injection0100?.BlankFromIdBlock ?? false)
                         })
                     .Select(
                         t => new
                         {
                             t.injection0100,
-                            t.aSampleType,
+                            t.acquireXSampleType,
                             details = ConvertDetails0100To0200(t.injection0100?.Details)
                         })
                     .Select(
                         t => ConvertInjection0100To0200(
                             t.injection0100,
                             ConstantStrings.GroupStandardGroupId.ToString(),
-                            t.aSampleType,
+                            t.acquireXSampleType,
                             t.details)));
             }
 

@@ -28,7 +28,7 @@ namespace BrimerelFisher.Xcalibur.AcquireX.Parts.Helpers
         {
             // Only the exact tag "2.0.0.A2" counts as current; version.Equals throws if the
             // version string is null.
-            var (acquireXExperiment020000A2, buildLibraryValue) =
+            var (acquireXExperiment020000A2, isExperimentUpgraded) =
                 AcquireXExperimentUpgradeHelper
                     .DeserializeOrUpgrade<AcquireXExperiment020000A1, AcquireXExperiment020000A2>(
                         isUpgrade,
@@ -38,7 +38,7 @@ namespace BrimerelFisher.Xcalibur.AcquireX.Parts.Helpers
                         version => version.Equals(v020000A2),
                         UpgradeFrom020000A1To020000A2,
                         logger);
-            return new ValueTuple<AcquireXExperiment020000A2, bool>(acquireXExperiment020000A2, buildLibraryValue);
+            return (acquireXExperiment020000A2, isExperimentUpgraded);
         }
 
         public static string GetVersionString()
